@@ -51,7 +51,8 @@ namespace IXVEVO.TouchpointAnalyticsClient.Tests
         {
             WriteConfiguration("""{ "techpulse": { "tenantId": "tenant-1" }, "providers": { "BatteryDrain": { "tenants": [ "*" ] } }, "testing": { "TestBatteryDrainAggregation": true } }""");
             // Without a history, powercfg would write a report without drains over this one.
-            File.WriteAllText(Path.Combine(Folder, "BatteryDrainReport.xml"), $"""
+            string report = Path.Combine(Folder, "BatteryDrainReport.xml");
+            File.WriteAllText(report, $"""
                 <PowerReport xmlns="urn:test"><EnergyDrains>
                 <Drain LocalStartTimestamp="{Day(1)}T08:00:00" LocalEndTimestamp="{Day(1)}T09:00:00" StartChargeCapacity="50000" EndChargeCapacity="49000" Ac="0" />
                 <Drain LocalStartTimestamp="{Day(1)}T10:00:00" LocalEndTimestamp="{Day(1)}T10:30:00" StartChargeCapacity="49000" EndChargeCapacity="47000" Ac="0" />
@@ -61,6 +62,13 @@ namespace IXVEVO.TouchpointAnalyticsClient.Tests
             Assert.True(NewExtractor().ExtractDrainData(out List<BatteryDrainDataClass> rows));
 
             Assert.Equal(new[] { Row(1, 0, 3000, 0, 5400) }, rows);
+
+            // A truncated report collects nothing and leaves the checkpoint for the next run.
+            File.WriteAllText(report, File.ReadAllText(report).Split("</EnergyDrains>")[0]);
+            File.WriteAllText(DatFile, Day(2) + " 11:00:00");
+            Assert.False(NewExtractor().ExtractDrainData(out rows));
+            Assert.Empty(rows);
+            Assert.Equal(Day(2) + " 11:00:00", File.ReadAllText(DatFile));
         }
     }
 }

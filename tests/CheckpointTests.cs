@@ -16,6 +16,8 @@ namespace IXVEVO.TouchpointAnalyticsClient.Tests
             WriteHistory(
                 Drain(4, "10:00:00", "11:00:00", 50000, 40000, 0),
                 Drain(3, "10:00:00", "11:00:00", 50000, 45000, 0),
+                // An end timestamp that cannot be read skips that drain alone.
+                Drain(2, "10:00:00", "25:00:00", 45000, 44000, 0),
                 Drain(1, "10:00:00", "11:00:00", 45000, 47000, 1),
                 Drain(0, "00:00:00", "00:00:00", 47000, 47000, 0));
 

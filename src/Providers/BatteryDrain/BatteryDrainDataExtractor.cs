@@ -144,8 +144,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
                     {
                         DateTime? lastProcessedDateTime = null;
                         // Receives the end timestamp of the last accepted Drain in document order.
-                        // It stays null when none was accepted or parsing stopped before the first
-                        // one.
+                        // It stays null when none was accepted.
                         ParseBatteryDrainReport(_batteryReport, dataclasses, ref lastProcessedDateTime);
                         _log?.Debug($"Initial Payload generated successfully with dataclassses count :: {dataclasses.Count}!");
                         string JsonList = JsonConvert.SerializeObject(dataclasses);
@@ -307,8 +306,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
                 nsmgr.AddNamespace("drainData", root.NamespaceURI);
                 XmlNode energyDrain = xmlDoc.SelectSingleNode("//drainData:EnergyDrains", nsmgr);
                 // SelectSingleNode returns null when EnergyDrains is absent. The resulting
-                // exception is caught below, so no rows are produced and lastProcessedDateTime
-                // stays null.
+                // exception is logged below and passed on to the caller.
                 if (energyDrain.HasChildNodes)
                 {
                     for (int energyCycleCount = 0; energyCycleCount < energyDrain.ChildNodes.Count; energyCycleCount++)
@@ -362,10 +360,11 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
             }
             catch (Exception ex)
             {
-                // Rows and lastProcessedDateTime from drains read before the exception are kept,
-                // then aggregated and saved.
+                // Passed on, so the caller collects nothing and leaves the checkpoint as it was;
+                // the next run reads the same days again.
                 this._log?.Error($"Exception occurred in BatteryDrainParser has thrown an Exception :: {ex.Message}");
                 _eventLog?.LogWindowsEventError("Exception occurred while parsing battery drain xml report :: " + ex.Message, WindowsEventCodes.BATTERY_DRAIN_REPORT_EXCEPTION);
+                throw;
             }
 
         }
@@ -381,8 +380,8 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
         {
             // A drain is kept only if its end date is after the checkpoint date and before today.
             // Example: a checkpoint on the 9th and a run on the 12th keep drains ending on the
-            // 10th and 11th.
-            bool isValidPayload = true;
+            // 10th and 11th. A drain without a readable end timestamp is skipped.
+            bool isValidPayload = endTimeStamp.HasValue;
 
             if (endTimeStamp.HasValue == true)
             {
