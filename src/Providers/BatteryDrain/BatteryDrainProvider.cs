@@ -55,8 +55,8 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
         /// The collection logic that extracts Battery Drain data from the device.
         /// </summary>
         /// <param name="providerStateFile">The <see cref="ProviderStateFile"/>.</param>
-        /// <param name="dataClassColector">The <see cref="IDataClassCollector"/>.</param>
-        public override void CollectNewDataClasses(ProviderStateFile providerStateFile, IDataClassCollector dataClassColector)
+        /// <param name="dataClassCollector">The <see cref="IDataClassCollector"/>.</param>
+        public override void CollectNewDataClasses(ProviderStateFile providerStateFile, IDataClassCollector dataClassCollector)
         {
             try
             {
@@ -75,7 +75,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
                 // final status.
                 if (status)
                 {
-                    CollectOnlyNewAndStoreOldDataClasses(dataClasses, providerStateFile, dataClassColector);
+                    CollectOnlyNewAndStoreOldDataClasses(dataClasses, providerStateFile, dataClassCollector);
                 }
             }
             catch (Exception ex)
