@@ -45,12 +45,12 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
         /// </summary>
         private DateTime? PayloadLastCollectedDate { get; set; }
 
-        public BatteryDrainDataExtractor(ILog log, IEventLog eventLog, string AdditionalDataFolder)
+        public BatteryDrainDataExtractor(ILog log, IEventLog eventLog, string additionalDataFolder)
         {
             this._log = log;
             this._eventLog = eventLog;
             // Path.Combine with a single argument returns it as given.
-            this._batteryDrainOutputDir = new DirectoryInfo(Path.Combine(AdditionalDataFolder));
+            this._batteryDrainOutputDir = new DirectoryInfo(Path.Combine(additionalDataFolder));
             this.PayloadLastCollectedDate = null;
         }     
 
@@ -98,17 +98,17 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
                     return false;
                 }
 
-                FileInfo _batteryReport = new FileInfo(Path.Combine(_batteryDrainOutputDir.FullName, BATTERY_DRAIN_REPORT_FILE));
+                FileInfo batteryReport = new FileInfo(Path.Combine(_batteryDrainOutputDir.FullName, BATTERY_DRAIN_REPORT_FILE));
                 // powercfg writes to this path, so the folder must exist before the report is
                 // generated.
-                if (!_batteryReport.Directory.Exists)
+                if (!batteryReport.Directory.Exists)
                 {
-                    _batteryReport.Directory.Create();
+                    batteryReport.Directory.Create();
                 }
 
                 FileInfo drainReportGeneratedDatFile = new FileInfo(Path.Combine(_batteryDrainOutputDir.FullName, DRAIN_REPORT_GENERATED_FILE));
 
-                /* Fetching the lastPayLoad date Timpstamp field in the date file */
+                /* Fetching the lastPayLoad date Timestamp field in the dat file */
                 DateTime? lastPayLoadDate;
                 // The checkpoint must be read before parsing because ValidatePayload compares each
                 // drain's end date against it. Only the date is kept, so a drain ending on that
@@ -126,7 +126,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
                     string powercfgArguments1 = "/C powercfg /systempowerreport /output ";
                     // The path is quoted so folders with spaces survive. With duration 3 the tail
                     // reads /output "<folder>\BatteryDrainReport.xml" /xml /duration 3.
-                    string powercfgArguments2 = $"\"{_batteryReport.FullName}\" /xml /duration {duration}";
+                    string powercfgArguments2 = $"\"{batteryReport.FullName}\" /xml /duration {duration}";
                     string powercfgPath = powercfgArguments1 + powercfgArguments2;
 
                     // With the test flag set, no report is generated and whatever
@@ -140,15 +140,15 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
                         _log?.Error($"The testing for aggregation is successful. ");
                     }
 
-                    if (status && FileSystemUtils.FileExist(_batteryReport.FullName))
+                    if (status && FileSystemUtils.FileExist(batteryReport.FullName))
                     {
                         DateTime? lastProcessedDateTime = null;
                         // Receives the end timestamp of the last accepted Drain in document order.
                         // It stays null when none was accepted.
-                        ParseBatteryDrainReport(_batteryReport, dataclasses, ref lastProcessedDateTime);
+                        ParseBatteryDrainReport(batteryReport, dataclasses, ref lastProcessedDateTime);
                         _log?.Debug($"Initial Payload generated successfully with dataclassses count :: {dataclasses.Count}!");
-                        string JsonList = JsonConvert.SerializeObject(dataclasses);
-                        _log?.Debug($"BatteryDrainDataclasses " + JsonList);
+                        string jsonList = JsonConvert.SerializeObject(dataclasses);
+                        _log?.Debug($"BatteryDrainDataclasses " + jsonList);
 
                         status = CalculateGainDrain(dataclasses, newPayLoadGenList);
 
@@ -192,7 +192,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
         }
         #endregion
 
-        #region Data Agreegation
+        #region Data Aggregation
         /// <summary>
         /// Summarized the list of dataclasses when there are multiple dataclasses output of a particular day
         /// For example Charging - 1, Capacity - 100 and Charging - 1 and Capacity - 127, then the return is only one dataclass, with duration, totalgain and totaldrain
@@ -210,21 +210,21 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
                 // OrderBy is stable, so groups sharing a day keep their first-seen order.
                 // Take(dataclasses.Count) never drops a group, since there cannot be more groups
                 // than input rows.
-                var test = dataclasses
+                var dailyTotals = dataclasses
                 .GroupBy(data => new { data.DateTime, data.PowerSource })
-                .Select(NewPayLoad => new
+                .Select(dayGroup => new
                 {
-                    NewDateTime = NewPayLoad.Key.DateTime,
-                    NewPowerSource = NewPayLoad.Key.PowerSource,
-                    TotalDurationNew = NewPayLoad.Sum(x => x.Duration),
-                    TotalNewGain = NewPayLoad.Sum(x => x.TotalGain),
-                    TotalNewDrain = NewPayLoad.Sum(x => x.TotalDrain),
+                    NewDateTime = dayGroup.Key.DateTime,
+                    NewPowerSource = dayGroup.Key.PowerSource,
+                    TotalDurationNew = dayGroup.Sum(x => x.Duration),
+                    TotalNewGain = dayGroup.Sum(x => x.TotalGain),
+                    TotalNewDrain = dayGroup.Sum(x => x.TotalDrain),
 
                 })
                 .OrderBy(x => x.NewDateTime)
                 .Take(dataclasses.Count);
 
-                foreach (var x in test)
+                foreach (var x in dailyTotals)
                 {
                     BatteryDrainDataClass newDataClass = new BatteryDrainDataClass
                     {
@@ -433,11 +433,11 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
         /// <summary>
         /// Is used to convert the timespan to seconds
         /// </summary>
-        /// <param name="TimeSpan">TimeSpan in DateTime format</param>
+        /// <param name="timeSpan">TimeSpan in DateTime format</param>
         /// <returns></returns>
-        private double ConvertTimeDiffToSeconds(TimeSpan TimeSpan)
+        private double ConvertTimeDiffToSeconds(TimeSpan timeSpan)
         {
-            return TimeSpan.TotalSeconds;
+            return timeSpan.TotalSeconds;
         }
 
         /// <summary>
@@ -482,9 +482,9 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
         /// <param name="endTimeStamp">The end time stamp in local time</param>
         /// <param name="startChargeCapacity">The charging state capacity at start of the observation</param>
         /// <param name="endChargeCapacity">The charging state capacity at end of the observation</param>
-        /// <param name="PowerSource">The state of battery discharge or charge</param>
+        /// <param name="powerSource">The state of battery discharge or charge</param>
         /// <returns></returns>
-        private bool EnergyDrainChildNodeReader(XmlAttribute attribute, ref DateTime? startTimeStamp, ref DateTime? endTimeStamp, ref int startChargeCapacity, ref int endChargeCapacity, ref short PowerSource)
+        private bool EnergyDrainChildNodeReader(XmlAttribute attribute, ref DateTime? startTimeStamp, ref DateTime? endTimeStamp, ref int startChargeCapacity, ref int endChargeCapacity, ref short powerSource)
         {
             try
             {
@@ -555,7 +555,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
                             // source at 0.
                             if (Int16.TryParse(attribute.Value, out parsedValue) == true)
                             {
-                                PowerSource = parsedValue;
+                                powerSource = parsedValue;
                             }
                         }
                         catch (Exception ex)
