@@ -123,17 +123,15 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
                 // rewritten.
                 if (this.CalculateDurationInDays(this._log, drainReportGeneratedDatFile, out duration))
                 {
-                    string powercfgArguments1 = "/C powercfg /systempowerreport /output ";
                     // The path is quoted so folders with spaces survive. With duration 3 the tail
                     // reads /output "<folder>\BatteryDrainReport.xml" /xml /duration 3.
-                    string powercfgArguments2 = $"\"{batteryReport.FullName}\" /xml /duration {duration}";
-                    string powercfgPath = powercfgArguments1 + powercfgArguments2;
+                    string powercfgArguments = $"/C powercfg /systempowerreport /output \"{batteryReport.FullName}\" /xml /duration {duration}";
 
                     // With the test flag set, no report is generated and whatever
                     // BatteryDrainReport.xml already exists is parsed.
                     if (!TestingProperties.Instance.TestBatteryDrainAggregation)
                     {
-                        status = this.CreateReport(_log, powercfgPath);
+                        status = this.CreateReport(_log, powercfgArguments);
                     }
                     else
                     {
