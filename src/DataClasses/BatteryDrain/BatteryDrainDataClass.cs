@@ -64,7 +64,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.DataClasses.BatteryDrain
             // order can still compare unequal.
             return obj != null
                  && DateTime == obj.DateTime
-                 && (int?)this.PowerSource == (int?)obj.PowerSource
+                 && this.PowerSource == obj.PowerSource
                  && TotalDrain == obj.TotalDrain
                  && TotalGain == obj.TotalGain
                  && Duration == obj.Duration;

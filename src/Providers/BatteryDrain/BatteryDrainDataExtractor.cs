@@ -49,8 +49,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
         {
             this._log = log;
             this._eventLog = eventLog;
-            // Path.Combine with a single argument returns it as given.
-            this._batteryDrainOutputDir = new DirectoryInfo(Path.Combine(additionalDataFolder));
+            this._batteryDrainOutputDir = new DirectoryInfo(additionalDataFolder);
             this.PayloadLastCollectedDate = null;
         }     
 
@@ -181,8 +180,8 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
             {
                 // Any exception returns false. If it occurs before the save, the checkpoint stays
                 // as it was.
-                _log?.Error("Method Failure. ExtractBatteryDrainData(). Exception - " + ex.Message.ToString());
-                _eventLog?.LogWindowsEventError("Method Failure. ExtractBatteryDrainData(). Exception - " + ex.Message.ToString(), WindowsEventCodes.BATTERY_DRAIN_REPORT_EXCEPTION);
+                _log?.Error("Method Failure. ExtractBatteryDrainData(). Exception - " + ex.Message);
+                _eventLog?.LogWindowsEventError("Method Failure. ExtractBatteryDrainData(). Exception - " + ex.Message, WindowsEventCodes.BATTERY_DRAIN_REPORT_EXCEPTION);
                 status = false;
             }
 
@@ -206,8 +205,6 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
                 // day and power source. Example: two charging drains on one day with gains 10 and
                 // 15 and durations 600 and 900 s become one row with gain 25 and duration 1500.
                 // OrderBy is stable, so groups sharing a day keep their first-seen order.
-                // Take(dataclasses.Count) never drops a group, since there cannot be more groups
-                // than input rows.
                 var dailyTotals = dataclasses
                 .GroupBy(data => new { data.DateTime, data.PowerSource })
                 .Select(dayGroup => new
@@ -219,8 +216,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
                     TotalNewDrain = dayGroup.Sum(x => x.TotalDrain),
 
                 })
-                .OrderBy(x => x.NewDateTime)
-                .Take(dataclasses.Count);
+                .OrderBy(x => x.NewDateTime);
 
                 foreach (var x in dailyTotals)
                 {
@@ -247,8 +243,8 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
             {
                 // newPayLoadGenList may already hold some rows when this is reached, and they stay
                 // in it alongside the false result.
-                _log?.Error($"Exception occurred in CalculateGainDrain() function :: {ex.Message.ToString()}");
-                _eventLog?.LogWindowsEventError("Exception occurred in CalculateGainDrain() function  :: " + ex.Message.ToString(), WindowsEventCodes.BATTERY_DRAIN_DATA_AGGREGATION_EXCEPTION);
+                _log?.Error($"Exception occurred in CalculateGainDrain() function :: {ex.Message}");
+                _eventLog?.LogWindowsEventError("Exception occurred in CalculateGainDrain() function  :: " + ex.Message, WindowsEventCodes.BATTERY_DRAIN_DATA_AGGREGATION_EXCEPTION);
                 return false;
             }
         }
@@ -447,19 +443,17 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
         /// <returns></returns>
         public bool GetDrainGainData(BatteryDrainDataClass singleDataClass, int startChargeCapacity, int endChargeCapacity)
         {
-            bool status = true;
-
             // Gain is recorded only for charging (1) with non-decreasing capacity, and drain only
             // for discharging (0) with non-increasing capacity. Any other Ac value, or capacity
             // moving the opposite way, yields zero for both and returns false. Example: charging
             // from 41000 to 45500 gives gain 4500, in the report's capacity units.
-            if ((int?)singleDataClass.PowerSource == 1 && singleDataClass.PowerSource.HasValue && endChargeCapacity >= startChargeCapacity)
+            if (singleDataClass.PowerSource == 1 && singleDataClass.PowerSource.HasValue && endChargeCapacity >= startChargeCapacity)
             {
                 singleDataClass.TotalGain = endChargeCapacity - startChargeCapacity;
                 singleDataClass.TotalDrain = 0;
                 return true;
             }
-            else if ((int?)singleDataClass.PowerSource == 0 && singleDataClass.PowerSource.HasValue && startChargeCapacity >= endChargeCapacity)
+            else if (singleDataClass.PowerSource == 0 && singleDataClass.PowerSource.HasValue && startChargeCapacity >= endChargeCapacity)
             {
                 singleDataClass.TotalDrain = startChargeCapacity - endChargeCapacity;
                 singleDataClass.TotalGain = 0;
@@ -468,8 +462,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
 
             singleDataClass.TotalGain = 0;
             singleDataClass.TotalDrain = 0;
-            status = false;
-            return status;
+            return false;
         }
 
         /// <summary>
