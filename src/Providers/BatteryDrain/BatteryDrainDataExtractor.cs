@@ -144,8 +144,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
                         // It stays null when none was accepted.
                         ParseBatteryDrainReport(batteryReport, dataclasses, ref lastProcessedDateTime);
                         _log?.Debug($"Initial Payload generated successfully with dataclassses count :: {dataclasses.Count}!");
-                        string jsonList = JsonConvert.SerializeObject(dataclasses);
-                        _log?.Debug($"BatteryDrainDataclasses " + jsonList);
+                        _log?.Debug("BatteryDrainDataclasses " + JsonConvert.SerializeObject(dataclasses));
 
                         status = CalculateGainDrain(dataclasses, newPayLoadGenList);
 
