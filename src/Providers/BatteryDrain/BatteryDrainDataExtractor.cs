@@ -302,12 +302,12 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
                 // exception is logged below and passed on to the caller.
                 if (energyDrain.HasChildNodes)
                 {
-                    for (int energyCycleCount = 0; energyCycleCount < energyDrain.ChildNodes.Count; energyCycleCount++)
+                    for (int childIndex = 0; childIndex < energyDrain.ChildNodes.Count; childIndex++)
                     {
                         BatteryDrainDataClass singleData = new BatteryDrainDataClass();
                         // Only Drain elements are read; any other child, including comment or
                         // whitespace nodes, is skipped.
-                        if (energyDrain.ChildNodes[energyCycleCount].Name == "Drain")
+                        if (energyDrain.ChildNodes[childIndex].Name == "Drain")
                         {
                             
 
@@ -320,7 +320,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.BatteryDrain
                             int endChargeCapacity = 0;
                             short powerSource = 0;
 
-                            foreach (XmlAttribute attribute in energyDrain.ChildNodes[energyCycleCount].Attributes)
+                            foreach (XmlAttribute attribute in energyDrain.ChildNodes[childIndex].Attributes)
                             {
                                 EnergyDrainChildNodeReader(attribute, ref startTimeStamp, ref endTimeStamp, ref startChargeCapacity,
                                     ref endChargeCapacity, ref powerSource);
